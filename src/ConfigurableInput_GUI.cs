@@ -39,6 +39,17 @@ public class ConfigurableInput_GUI : MonoBehaviour
 				Update_NodeTextAll();
 			}
 		}
+		else
+		{
+			if (Input.GetKeyDown(KeyCode.DownArrow)) { Select_Next(); }
+			if (Input.GetKeyDown(KeyCode.UpArrow)) { Select_Prev(); }
+			// Return starts waiting for a key for the selected node's action.
+			if (Input.GetKeyDown(KeyCode.Return))
+			{
+				newMapAction = controlNode[selectNode].action;
+				isWaitNewMapKey = true;
+			}
+		}
 	}
 
 	void Update_NodeTextAll()

@@ -1048,7 +1048,7 @@ public class FreeModeManager : MonoBehaviour
 	//実行された
 	public void LootItem(RiumTreasureLoot_ItemData data, RiumTreasureLoot loot, RiumCharacter gatherer)
 	{
-		if (data.type != RiumTreasureLoot_ItemData.LootItemType.NONE)
+		if (data.type != RiumTreasureLoot_ItemData.LootItemType.NOTHING)
 		{
 			//アイテム
 			if (data.type == RiumTreasureLoot_ItemData.LootItemType.ITEM) 

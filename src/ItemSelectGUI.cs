@@ -673,6 +673,36 @@ public class ItemSelectGUI : MonoBehaviour
         toggle_cameraInverse_horizon.isOn = controller.config_cameraRotation_invertHorizon;
 
         toggle_showTooltip.isOn = controller.config_showTooltip;
+
+        Update_ButtonPanel();
+    }
+
+    /// <summary>
+    /// The config widgets' change event: copies every widget back into the controller's config and
+    /// applies it.
+    /// </summary>
+    public void Config_OnValueChanged()
+    {
+        controller.config_useEasyPlaceGrid = toggle_useEasyPlaceGrid.isOn;
+        controller.config_showGrid = toggle_showGrid.isOn;
+        controller.config_castShadow = toggle_castShadow.isOn;
+
+        controller.config_volume_master = slider_volume_master.value;
+        controller.config_volume_bgm = slider_volume_bgm.value;
+        controller.config_volume_se = slider_volume_se.value;
+        controller.config_volume_voice = slider_volume_voice.value;
+
+        controller.config_cameraMoveSpeed = slider_cameraMoveSpeed.value;
+        controller.config_cameraRotateSpeed = slider_cameraRotationSpeed.value;
+
+        controller.config_cameraRotation_invertVertical = toggle_cameraInverse_vertical.isOn;
+        controller.config_cameraRotation_invertHorizon = toggle_cameraInverse_horizon.isOn;
+
+        controller.config_showTooltip = toggle_showTooltip.isOn;
+
+        controller.Config_Apply();
+        Update_ButtonPanel();
+        Update_Tooltip();
     }
 
     /* ==============================
@@ -833,6 +863,40 @@ public class ItemSelectGUI : MonoBehaviour
 
             MaingameSound.Get().PlaySE(MaingameSound.SEType.UNLOCK_ITEM, 1f);
         }
+    }
+
+    /// <summary>
+    /// Buys count of the shown item at its cost each, when money allows and the panel offers it.
+    /// </summary>
+    public void Buy_CurrentItem(int count)
+    {
+        int settingNumber = currentItemSettingNumber;
+
+        if (settingNumber <= -1 || IsItemShowLocked(settingNumber) || IsItemIconShowHidden(settingNumber))
+        {
+            return;
+        }
+
+        if (itemSetting.list[settingNumber].cannotBuy == true || (count == 5 && itemSetting.list[settingNumber].allowBuy5 == false))
+        {
+            return;
+        }
+
+        int cost = controller.GetItemCost(settingNumber) * count;
+        if (resource.money < cost)
+        {
+            return;
+        }
+
+        resource.AddMoney(-cost);
+        controller.AddItemCount(settingNumber, count);
+
+        MaingameSound.Get().PlaySE(MaingameSound.SEType.BUY_ITEM, 1f);
+
+        Update_CurrentTabItemCount();
+        Update_ItemData(settingNumber);
+        Update_CurrentItem(controller.currentItemSettingNumber);
+        Update_Tooltip();
     }
 
     public void Update_CurrentTabItemCount()

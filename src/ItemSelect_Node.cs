@@ -24,11 +24,11 @@ public class ItemSelect_Node : MonoBehaviour
 
     public void SetItemSetting(int settingNumber, _ItemData itemData)
     {
+        number = settingNumber;
+
         Update_ItemData(itemData);
 
         UpdateItemCount();
-
-        number = settingNumber;
     }
 
     /// <summary>
@@ -46,7 +46,7 @@ public class ItemSelect_Node : MonoBehaviour
         }
 
         text_space.text = itemData.itemSpace.ToString();
-        text_cost.text = "$" + itemData.defaultCost.ToString();
+        text_cost.text = "$" + itemData.baseCost.ToString();
     }
 
     /// <summary>
@@ -164,21 +164,27 @@ public class ItemSelect_Node : MonoBehaviour
 
     public void ShowItemDataShort(int number)
     {
-        ItemSelect_Node node = _gui.list_node[number];
-
         if (number == -1)
         {
             return;
         }
+
+        ItemSelect_Node node = _gui.list_node[number];
+
+        // Hidden items keep their name hidden here too.
+        _gui.text_tooltip.enabled = true;
+        _gui.text_tooltip.text = _gui.IsItemIconShowHidden(node.number) ? "？？？？？" : _gui.itemSetting.list[node.number].itemGUIName;
     }
 
     public void ShowItemDataLong(int number)
     {
-        ItemSelect_Node node = _gui.list_node[number];
-
         if (number == -1)
         {
             return;
         }
+
+        ItemSelect_Node node = _gui.list_node[number];
+
+        _gui.Update_ItemData(node.number);
     }
 }

@@ -552,7 +552,7 @@ public class MaingameController : MonoBehaviour
         ClampCurrentItemTypeNumber();
 
         // Skip by game mode
-        if (MaingameManager.gameMode == MaingameManager.GameMode.SINGLE_ATTACK)
+        if (MaingameManager.gameMode == MaingameManager.GameMode.SINGLE)
         {
             if (currentItemTypeNumber == (int)SelectItem.EGG_SAKAMOTO ||
                 currentItemTypeNumber == (int)SelectItem.EGG_SAIGOU||

@@ -75,6 +75,13 @@ public class MaingameGUI : MonoBehaviour
 	public Text text_drawGame;
 	public Text text_lose;
 
+	public enum WinTextType {
+		PLAYER_1,
+		PLAYER_2,
+		DOROWU,
+		PLAYER_TIMEOVER,
+	};
+
 	public enum PlayerPanelMode {
 		SINGLE,
 		MULTI,
@@ -147,11 +154,12 @@ public class MaingameGUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 0 and 1 show a player's win, 2 a draw and 3 a loss. Any other value shows nothing. The
-	/// messages are only switched on here and never switched off again.
+	/// 0 and 1 show a player's win, 2 a draw and 3 a loss, in WinTextType order. The messages are
+	/// only switched on here and never switched off again.
 	/// </summary>
-	public void ShowWinText(int team)
+	public void ShowWinText(WinTextType type)
 	{
+		int team = (int)type;
 		if (team == 0) {
 			text_p1_win.enabled = true;
 		}

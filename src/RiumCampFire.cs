@@ -66,6 +66,7 @@ public class RiumCampFire : MonoBehaviour
 			// Unregisters from the manager before Destroy; Destroy takes effect at frame end, so
 			// this step finishes normally.
 			FreeModeManager.Get().CampFireRemoveList(_status);
+			if (MaingameManager.Get()) { MaingameManager.Get().CampFireRemoveList(_status); }
 			FreeModeManager.Get().RemovePlaceItem(GetComponent<RiumAttribute>());
 			Destroy(gameObject);
 		}

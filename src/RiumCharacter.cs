@@ -310,6 +310,7 @@ public class RiumCharacter : MonoBehaviour
         }
 
         FreeModeManager.Get().CharacterRemoveList(this);
+        if (MaingameManager.Get()) { MaingameManager.Get().CharacterRemoveList(this); }
         Destroy(this.gameObject);
     }
 

@@ -31,14 +31,21 @@ public class RiumEgg : MonoBehaviour
 
 				FreeModeManager.Get().GeneratePrefab(this.transform.position + new Vector3(0, 0.5f, 0), Quaternion.identity, "Effect_Egg", _status.team);
 
-				if(characterType == GenerateCharacterType.SAKAMOTO)
+				// The old modes hatch through their own manager; the types line up with its
+				// CHARACTER, CHARACTER_SAKAMOTO and CHARACTER_SAIGOU.
+				if (MaingameManager.Get())
+				{
+					MaingameManager.Get().Generate(this.transform.position, (MaingameManager.ObjectType)characterType, _status.team);
+					MaingameManager.Get().EggRemoveList(this);
+				}
+				else if(characterType == GenerateCharacterType.SAKAMOTO)
 				{
 					FreeModeManager.Get().GenerateCharacter(this.transform.position, this.transform.rotation, 0, _status.team);
 					// The model number passed here matches the index passed to GenerateCharacter
 					// above.
 					PlayBirthVoice(0);
 				}
-				if (characterType == GenerateCharacterType.SAIGOU)
+				else if (characterType == GenerateCharacterType.SAIGOU)
 				{
 					FreeModeManager.Get().GenerateCharacter(this.transform.position, this.transform.rotation, 1, _status.team);
 					PlayBirthVoice(1);

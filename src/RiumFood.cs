@@ -34,6 +34,10 @@ public class RiumFood : MonoBehaviour
 			FreeModeManager.Get().RemovePlaceItem(GetComponent<RiumAttribute>());
 			Destroy(this.gameObject);
 		}
+		else if (CountUpAttractCount(attractWait))
+		{
+			Attract(_status.team);
+		}
 	}
 
 

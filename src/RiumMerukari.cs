@@ -23,6 +23,7 @@ public class RiumMerukari : MonoBehaviour
 			{
 				FreeModeManager.Get().RemovePlaceItem(GetComponent<RiumAttribute>());
 				FreeModeManager.Get().MerukariRemoveList(_status);
+				if (MaingameManager.Get()) { MaingameManager.Get().MerukariRemoveList(_status); }
 				_exploder.isActive = true;
 			}
 		}

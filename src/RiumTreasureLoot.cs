@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 //==============================================
@@ -25,6 +26,39 @@ public class RiumTreasureLoot_ItemData {
 		value = v;
 		minChanceValue = min;
 		maxChanceValue = max;
+	}
+}
+
+//==============================================
+/// <summary>
+/// Weighted table: each entry holds [min, max) of the running weight total.
+/// </summary>
+public class RiumTreasureLoot_LootTable {
+	List<RiumTreasureLoot_ItemData> list = new List<RiumTreasureLoot_ItemData> ();
+	int totalWeight;
+
+	//----------------------------------------------
+	public void Set (int weight, RiumTreasureLoot_ItemData.LootItemType type, int value) {
+		list.Add (new RiumTreasureLoot_ItemData (type, value, totalWeight, totalWeight + weight));
+		totalWeight += weight;
+	}
+
+	//----------------------------------------------
+	public RiumTreasureLoot_ItemData GetRandom () {
+		int chance = Random.Range (0, totalWeight);
+		for (int i = 0; i < list.Count; i++) {
+			if (chance >= list [i].minChanceValue && chance < list [i].maxChanceValue) {
+				return list [i];
+			}
+		}
+		return null;
+	}
+
+	//----------------------------------------------
+	public void Debug_Show () {
+		for (int i = 0; i < list.Count; i++) {
+			Debug.Log ("LootTable " + i + " : " + list [i].type + " " + list [i].value + " [" + list [i].minChanceValue + ", " + list [i].maxChanceValue + ")");
+		}
 	}
 }
 

@@ -23,6 +23,7 @@ public class RiumVendingMachine : MonoBehaviour
 			{
 				FreeModeManager.Get().RemovePlaceItem(GetComponent<RiumAttribute>());
 				FreeModeManager.Get().VendingMachineRemoveList(_status);
+				if (MaingameManager.Get()) { MaingameManager.Get().VendingMachineRemoveList(_status); }
 				_exploder.isActive = true;
 			}
 		}

@@ -23,6 +23,7 @@ public class _ItemData : ScriptableObject
 	public DataTag tag = DataTag.NONE;
 	public GameObject prefab_gameObject 	= null;
 	public int baseCost 					= 0;
+	public int itemSpace 					= 0;
 	public int unlockStarCost 				= 0;
 	public int unlockMoneyCost 				= 0;
 	public int unlockHappy 					= 0;
