@@ -58,7 +58,7 @@ public static class Program
         int index = 0;
         if (typeName.Contains('#')) { index = int.Parse(typeName.Split('#')[1]); typeName = typeName.Split('#')[0]; }
         Type type = typeof(FreeModeManager).Assembly.GetType(typeName) ?? typeof(Host).Assembly.GetTypes().First(t => t.Name == typeName);
-        return Host.Objects().Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponentsInChildren<Component>())
+        return Host.Objects().Where(o => o.transform.parent == null && o.activeInHierarchy).SelectMany(o => o.GetComponentsInChildren<Component>())
             .Where(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy).ElementAt(index);
     }
 

@@ -298,7 +298,7 @@ public static class Scenes
         var found = new HashSet<int> { 120, 121, 122, 123, 124, 125, 126, 127, 128, 133, 134, 135, 136, 137, 138 };
         for (int i = list.Count; i <= 138; i++)
         {
-            var tab = (ItemSelectGUI.Tab)(ItemSelectGUI.Tab.FLOOR + i % 3);
+            var tab = new[] { ItemSelectGUI.Tab.FLOOR, ItemSelectGUI.Tab.PROP, ItemSelectGUI.Tab.WALL }[i % 3];
             bool isFound = found.Contains(i);
             list.Add(Data(Done(Item("Deco_" + i, Vector3.one)), tab, 20 + i, d => { d.isNotInItemMenu = !isFound; d.isHiddenItem = isFound; d.cannotBuy = isFound; }));
         }
