@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 static class Build
 {
-    public const int LayerIgnoreRaycast = 2, LayerGround = 8, LayerItem = 9, LayerCharacter = 10, LayerEnemy = 11, LayerActionPoint = 12;
+    public const int LayerIgnoreRaycast = 2, LayerGround = 8, LayerItem = 9, LayerCharacter = 10, LayerEnemy = 11, LayerActionPoint = 12, LayerPlayer = 13;
 
     public static LayerMask Mask(params int[] layers)
     {

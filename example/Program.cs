@@ -17,20 +17,20 @@ public static class Program
         // The first frame is on the screen before the player can act.
         Host.Frame();
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while (!Host.HasQuit && (line = Console.ReadLine()) != null)
         {
-            if (!Run(line.Trim())) break;
+            Run(line.Trim());
         }
     }
 
     static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
     static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
 
-    /// <summary>Runs one command; false once the player quits.</summary>
-    public static bool Run(string line)
+    /// <summary>Runs one command.</summary>
+    public static void Run(string line)
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (w.Length == 0 || w[0].StartsWith("#")) return true;
+        if (w.Length == 0 || w[0].StartsWith("#")) return;
         switch (w[0])
         {
             case "press": Host.Press(Key(w[1])); Host.Frame(); Host.Release(Key(w[1])); Host.Frame(); break;
@@ -46,10 +46,9 @@ public static class Program
             case "set": Set(w[1], w[2]); break;
             case "frames": Host.Frames(int.Parse(w[1])); break;
             case "screen": Console.Write(Screen()); break;
-            case "quit": Application.Quit(); return false;
+            case "quit": Application.Quit(); break;
             default: Console.WriteLine("unknown command: " + line); break;
         }
-        return true;
     }
 
     /// <summary>The live component of a type; Type#2 is the third one.</summary>

@@ -461,8 +461,9 @@ public static class Scenes
     // ================================================================ old modes
     static GameObject Player(string name, int team, params KeyCode[] keys)
     {
-        var go = Obj(name);
+        var go = Obj(name, null, LayerPlayer);
         Add<NavMeshAgent>(go);
+        Box(go, new Vector3(0.5f, 0.5f, 0.5f), Vector3.zero, true);
         Add<MaingameController>(go, c =>
         {
             c.teamNumber = c.axisNumber = team;
@@ -515,6 +516,7 @@ public static class Scenes
         FreeModeManager(character);
 
         var boss = Enemy(Obj("Boss", new Vector3(0, 0, 15)), 1, 1500, 60);
+        Add<RiumRestrictedArea>(Obj("BossArea", new Vector3(0, 0, 15)), r => { r.playerLayerMask = Mask(LayerPlayer); r.targetTeam = 0; r.size = new Vector3(8, 4, 8); });
         var combatWall = Obj("CombatWall", Vector3.zero, LayerGround);
         Box(combatWall, new Vector3(0.5f, 3, 60), new Vector3(0, 1.5f, 0));
 

@@ -67,7 +67,11 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxEditor;
         public static string persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-persistent");
-        public static void Quit() => Host.SendAll("OnApplicationQuit");
+        public static void Quit()
+        {
+            Host.SendAll("OnApplicationQuit");
+            Host.HasQuit = true;
+        }
     }
 
     public class Camera : Behaviour
