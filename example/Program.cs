@@ -41,7 +41,7 @@ public static class Program
                 Host.SetTouches(w.Length < 4 ? new Touch[0] : new[] { new Touch { position = new Vector2(Num(w[1]), Num(w[2])), phase = Enum.Parse<TouchPhase>(w[3], true) } });
                 break;
             case "overgui": Host.PointerOverGUI = w[1] == "1"; break;
-            case "axis": Host.SetAxis(w[1], Num(w[2])); break;
+            case "axis": Host.SetAxis(string.Join(" ", w[1..^1]), Num(w[^1])); break;
             case "click": Click(w[1], w.Length > 2 ? w[2] : null); break;
             case "set": Set(w[1], w[2]); break;
             case "frames": Host.Frames(int.Parse(w[1])); break;

@@ -110,7 +110,8 @@ public class FreeModeController : MonoBehaviour
 
 		Vector3 groundPos;
 		bool isGround = GetGroundPosition(out groundPos);
-		if (isGround)
+		// On a phone the cursor stays where the last finger was.
+		if (isGround && (Utility.App_IsEditor() || Mobile.pointer_info != Mobile.PointerInfo.NONE))
 		{
 			cursor.position = groundPos;
 		}

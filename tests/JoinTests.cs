@@ -117,3 +117,22 @@ public class JoinTests
         Assert.Equal("Title", Host.CurrentScene);
     }
 }
+
+public class SceneTests
+{
+    [Theory]
+    [InlineData("NewTitle")]
+    [InlineData("NewFreeMode")]
+    [InlineData("Title")]
+    [InlineData("SingleMode")]
+    [InlineData("DefendMode")]
+    [InlineData("FreeMode")]
+    public void Scene_RunsAThousandFramesCleanly(string scene)
+    {
+        MaingameManager.gameMode = scene == "FreeMode" ? MaingameManager.GameMode.FREE : MaingameManager.GameMode.SINGLE_DEFEND;
+        Play.Load(scene);
+        Play.Run("frames 1000");
+        Assert.Equal(scene, Host.CurrentScene);
+        Play.NoErrors();
+    }
+}
