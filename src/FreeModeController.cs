@@ -276,6 +276,7 @@ public class FreeModeController : MonoBehaviour
 			att.SetEnableForItemAddTool(false);
 			att.SetRigidBodyIsKinematic(true);
 			att.SetCollider_IsTrigger(true);
+			att.SetEnabled_Collider(false);
 
 			preview_placement = preview_go.GetComponent<RiumItemPlacement>();
 			if (preview_placement)

@@ -151,6 +151,8 @@ public class FreeModeTests
         var preview = Host.Objects().Single(o => o.layer == 2 && o.GetComponent<RiumFood>() != null);
         Assert.Equal(45f, preview.transform.rotation.eulerAngles.y, 2);
 
+        Play.Run("overgui 1", "press Mouse0", "overgui 0", "press F2", "press Mouse0", "press F2");
+        Assert.Empty(FreeModeManager.Get().player1_placeItemList);
         Play.Run("press Mouse0", "press Mouse0");
         Assert.Single(FreeModeManager.Get().player1_placeItemList);
         Assert.Equal(1, controller.GetItemCount(food));
