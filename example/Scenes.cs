@@ -170,25 +170,19 @@ public static class Scenes
         return go;
     }
 
-    static GameObject Vending(bool loot)
+    /// <summary>A vending machine or merukari; the old modes' ones hold no treasure.</summary>
+    static GameObject WorkDesk<T>(string name, Vector3 size, RiumTreasureLoot.LootType loot, bool hasLoot) where T : Component
     {
-        var go = Item("Work_Vending", new Vector3(1, 2, 1));
+        var go = Item(name, size);
         Status(go, 2000);
-        Add<RiumVendingMachine>(go);
+        Add<T>(go);
         Exploder(go);
-        if (loot) Loot(go, RiumTreasureLoot.LootType.VENDING_MACHINE);
+        if (hasLoot) Loot(go, loot);
         return Done(go);
     }
 
-    static GameObject Merukari(bool loot)
-    {
-        var go = Item("Work_Merukari", new Vector3(1.5f, 1, 1));
-        Status(go, 2000);
-        Add<RiumMerukari>(go);
-        Exploder(go);
-        if (loot) Loot(go, RiumTreasureLoot.LootType.MERUKARI);
-        return Done(go);
-    }
+    static GameObject Vending(bool loot) => WorkDesk<RiumVendingMachine>("Work_Vending", new Vector3(1, 2, 1), RiumTreasureLoot.LootType.VENDING_MACHINE, loot);
+    static GameObject Merukari(bool loot) => WorkDesk<RiumMerukari>("Work_Merukari", new Vector3(1.5f, 1, 1), RiumTreasureLoot.LootType.MERUKARI, loot);
 
     static GameObject CampFire()
     {

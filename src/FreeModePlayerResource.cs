@@ -40,17 +40,25 @@ public class FreeModePlayerResource : MonoBehaviour
 		FreeModeManager.Get().itemSelectGUI.Update_Resource();
 	}
 
-	public int GetCurrentHappy()
+	/// <summary>
+	/// Adds a value up over the items placed.
+	/// </summary>
+	int SumPlacedItems(System.Func<_ItemData, int> value)
 	{
-		int happy = 0;
+		int sum = 0;
 		foreach (RiumAttribute att in FreeModeManager.Get().player1_placeItemList)
 		{
 			if (att && att.mySettingNumber >= 0)
 			{
-				happy += FreeModeManager.Get().GetItemData(att.mySettingNumber).happy;
+				sum += value(FreeModeManager.Get().GetItemData(att.mySettingNumber));
 			}
 		}
-		return happy;
+		return sum;
+	}
+
+	public int GetCurrentHappy()
+	{
+		return SumPlacedItems(data => data.happy);
 	}
 
 	/// <summary>
@@ -66,15 +74,7 @@ public class FreeModePlayerResource : MonoBehaviour
 	/// </summary>
 	public int GetMaxMoenyIncome()
 	{
-		int work = 0;
-		foreach (RiumAttribute att in FreeModeManager.Get().player1_placeItemList)
-		{
-			if (att && att.mySettingNumber >= 0)
-			{
-				work += FreeModeManager.Get().GetItemData(att.mySettingNumber).work;
-			}
-		}
-		return work;
+		return SumPlacedItems(data => data.work);
 	}
 
 	/// <summary>
