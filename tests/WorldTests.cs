@@ -49,6 +49,21 @@ public class WorldTests
         Assert.NotNull(character.GetComponentInChildren<CharacterModelScript>());
         Assert.Empty(Manager.player1_placeItemList);
         Assert.True(Play.Played("seClip_EggOpen"));
+        Assert.Contains(Host.SoundLog, s => s.Contains("voiceClip_"));
+    }
+
+    [Fact]
+    public void Character_FightsANearbyEnemy()
+    {
+        MaingameManager.gameMode = MaingameManager.GameMode.SINGLE;
+        Play.Load("SingleMode");
+        Assert.True(Play.Played("bgmClip_Normal"));
+        var character = MaingameManager.Get().Generate(new Vector3(0, 0, 13), MaingameManager.ObjectType.CHARACTER, 0).GetComponent<RiumCharacter>();
+        var boss = MaingameManager.Get().singlePlay_Boss.GetComponent<RiumStatus>();
+        Play.Run("frames 200");
+        Assert.Equal(RiumCharacter.Movement.ATTACK_ENEMY, character.movement);
+        Assert.True(boss.life < boss.lifeMax);
+        Play.NoErrors();
     }
 
     [Fact]
