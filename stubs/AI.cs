@@ -23,7 +23,7 @@ namespace UnityEngine.AI
         }
     }
 
-    public enum NavMeshBuildSourceShape { Mesh, Terrain, Box, Sphere, Capsule, ModifierBox }
+    public enum NavMeshBuildSourceShape { Mesh, Terrain }
 
     public struct NavMeshBuildSource
     {

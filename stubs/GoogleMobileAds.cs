@@ -9,7 +9,7 @@ namespace GoogleMobileAds.Api
         public static void Initialize(string appId) => Debug.Log("[ads] initialize " + appId);
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Top }
 
     public class AdSize
     {

@@ -43,7 +43,6 @@ namespace UnityEngine
         public override int GetHashCode() => HashCode.Combine(x, y, z);
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
@@ -83,7 +82,6 @@ namespace UnityEngine
         /// <summary>Z first, then X, then Y, as the engine applies them.</summary>
         public static Quaternion Euler(float x, float y, float z)
             => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
         public Vector3 eulerAngles
         {

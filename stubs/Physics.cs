@@ -48,7 +48,7 @@ namespace UnityEngine
         internal override Vector3 LocalCenter => center;
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse }
 
     public class Rigidbody : Component
     {
@@ -62,10 +62,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (mode == ForceMode.Impulse) velocity += force / mass;
-            else if (mode == ForceMode.VelocityChange) velocity += force;
-            else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-            else velocity += force * (Time.fixedDeltaTime / mass);
+            velocity += mode == ForceMode.Impulse ? force / mass : force * (Time.fixedDeltaTime / mass);
             if (!freezeRotation) angularVelocity += new Vector3(force.z, 0, -force.x) / mass;
         }
 
@@ -83,7 +80,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Transform transform => collider.transform;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics

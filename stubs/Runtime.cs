@@ -165,8 +165,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField] bool m_Enabled = true;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         [SerializeField] Material[] m_Materials = new Material[0];
         bool instanced;
 
@@ -229,11 +227,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        bool playing;
-        public bool isPlaying => playing;
-
-        public void Play() { playing = true; Host.Sound("play " + (clip ? clip.name : "(none)")); }
-        public void Stop() { playing = false; Host.Sound("stop"); }
+        public void Play() => Host.Sound("play " + (clip ? clip.name : "(none)"));
+        public void Stop() => Host.Sound("stop");
         public void PlayOneShot(AudioClip clip, float volumeScale) => Host.Sound("one-shot " + (clip ? clip.name : "(none)"));
     }
 }
