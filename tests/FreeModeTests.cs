@@ -46,6 +46,9 @@ public class FreeModeTests
         Assert.Equal(new[] { 2, 3, 4 }, gui.list_node.Select(n => n.number));
         Assert.True(gui.go_Buy1_Button.activeSelf && gui.go_Buy5_Button.activeSelf);
         Assert.Equal("20", gui.text_itemCostX1.text);
+        Play.Run("click ItemSelect_Node.ShowItemDataShort 1", "click ItemSelect_Node.ShowItemDataLong 2", "click ItemSelect_Node.ShowItemDataLong -1");
+        Assert.Equal("Food_Kinoko", gui.text_tooltip.text);
+        Assert.Equal("Food_Onigiri", gui.text_itemName.text);
 
         ClickItem("Egg_Saigou");
         Assert.True(gui.go_ItemLockedPanel.activeSelf);
