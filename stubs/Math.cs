@@ -17,7 +17,6 @@ namespace UnityEngine
     public struct Vector3
     {
         public float x, y, z;
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
@@ -139,8 +138,6 @@ namespace UnityEngine
             float wa = (float)(Math.Sin((1 - t) * th) / s), wb = (float)(Math.Sin(t * th) / s);
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
         }
-
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 
     public struct Matrix4x4
@@ -193,9 +190,7 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-        public override bool Equals(object o) => o is Color c && c == this;
+        public override bool Equals(object o) => o is Color c && c.r == r && c.g == g && c.b == b && c.a == a;
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     }
 
