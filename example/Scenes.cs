@@ -18,9 +18,9 @@ public static class Scenes
         Host.Register("NewTitle", NewTitle);
         Host.Register("NewFreeMode", NewFreeMode);
         Host.Register("Title", Title);
-        Host.Register("SingleMode", OldMode);
-        Host.Register("DefendMode", OldMode);
-        Host.Register("FreeMode", OldMode);
+        Host.Register("SingleMode", () => OldMode(true));
+        Host.Register("DefendMode", () => OldMode(false));
+        Host.Register("FreeMode", () => OldMode(false));
     }
 
     // ================================================================ common
@@ -502,15 +502,20 @@ public static class Scenes
         return Prefab(go);
     }
 
-    static void OldMode()
+    /// <summary>The single mode's scene (which versus also loads) holds the boss; defend and the old free mode do not.</summary>
+    static void OldMode(bool hasBoss)
     {
         Ground();
         Add<Light>(Obj("Directional Light"));
         var character = Character();
         FreeModeManager(character);
 
-        var boss = Enemy(Obj("Boss", new Vector3(0, 0, 15)), 1, 1500, 60);
-        Add<RiumRestrictedArea>(Obj("BossArea", new Vector3(0, 0, 15)), r => { r.playerLayerMask = Mask(LayerPlayer); r.targetTeam = 0; r.size = new Vector3(8, 4, 8); });
+        GameObject boss = null;
+        if (hasBoss)
+        {
+            boss = Enemy(Obj("Boss", new Vector3(0, 0, 15)), 1, 1500, 60);
+            Add<RiumRestrictedArea>(Obj("BossArea", new Vector3(0, 0, 15)), r => { r.playerLayerMask = Mask(LayerPlayer); r.targetTeam = 0; r.size = new Vector3(8, 4, 8); });
+        }
         var combatWall = Obj("CombatWall", Vector3.zero, LayerGround);
         Box(combatWall, new Vector3(0.5f, 3, 60), new Vector3(0, 1.5f, 0));
 
@@ -527,7 +532,7 @@ public static class Scenes
             m.target_Player1_Spawn = Obj("Player1_Spawn", new Vector3(-6, 0, 0)).transform;
             m.target_Player2_Spawn = Obj("Player2_Spawn", new Vector3(6, 0, 0)).transform;
             m.combatWall = combatWall;
-            m.singlePlay_go = new[] { boss };
+            m.singlePlay_go = hasBoss ? new[] { boss } : new GameObject[0];
             m.singlePlay_Boss = boss;
             m.multiPlay_go = new[] { Obj("MultiPlayOnly") };
             m.prefab_EnemyRabbit = Prefab(Enemy(Obj("Enemy_Rabbit"), 2, 100, 20));
@@ -541,14 +546,14 @@ public static class Scenes
             m.pickUpItemLayerMask = Mask(LayerItem);
 
             m.prefab_Character = character;
-            m.prefab_Egg = Egg("Egg", RiumEgg.GenerateCharacterType.TEAM_CHARACTER);
-            m.prefab_Food = Food("Food", 300, 6);
-            m.prefab_Food_2 = Food("Food_2", 600, 12);
-            m.prefab_VendingMachine = Vending(false);
-            m.prefab_Merukari = Merukari(false);
-            m.prefab_CampFire = CampFire();
-            m.prefab_WeaponSword = Sword();
-            m.prefab_FlameThrower = FlameThrower();
+            m.prefab_Egg = Carried(Egg("Egg", RiumEgg.GenerateCharacterType.TEAM_CHARACTER));
+            m.prefab_Food = Carried(Food("Food", 300, 6));
+            m.prefab_Food_2 = Carried(Food("Food_2", 600, 12));
+            m.prefab_VendingMachine = Carried(Vending(false));
+            m.prefab_Merukari = Carried(Merukari(false));
+            m.prefab_CampFire = Carried(CampFire());
+            m.prefab_WeaponSword = Carried(Sword());
+            m.prefab_FlameThrower = Carried(FlameThrower());
             m.prefab_LevelLimit = Effect("LevelLimit", go => Status(go, 1000));
             m.prefab_Deco_Tomb = Effect("Deco_Tomb");
             m.prefab_Butterfly = Effect("Butterfly", go => Add<ButterflyScript>(go));
@@ -559,6 +564,13 @@ public static class Scenes
             m.prefab_Effect_EnemyDeath = Effect("Effect_EnemyDeath");
             m.prefab_Effect_Egg = Effect("Effect_Egg");
         });
+    }
+
+    /// <summary>An old mode's bought item, which its player may pick up and carry.</summary>
+    static GameObject Carried(GameObject prefab)
+    {
+        prefab.GetComponent<RiumAttribute>().allyCanPickUp = true;
+        return prefab;
     }
 
     static GameObject FlameThrower()

@@ -526,6 +526,12 @@ public class RiumCharacter : MonoBehaviour
     {
         moveToCount = 0;
         moveToTarget = pos;
+        // All pairings and item uses end before the walk starts, so partners are released
+        // and given their cooldown.
+        EndCharacterUnison();
+        EndRide_Ue();
+        EndRide_Sita();
+        EndCharacterItemAnim();
         SetMovement(Movement.MOVETO);
     }
 
@@ -1066,17 +1072,10 @@ public class RiumCharacter : MonoBehaviour
         switch (movementState)
         {
             case 0:
-                // All pairings and item uses end before the walk starts, so partners are released
-                // and given their cooldown.
-                EndCharacterUnison();
-                EndRide_Ue();
-                EndRide_Sita();
-                EndCharacterItemAnim();
-
                 SetAnim("Walk");
 
                 WalkResume();
-                WalkTo(this.moveToTarget);
+                _agent.SetDestination(this.moveToTarget);
                 SetMovementState(1);
                 break;
             case 1:

@@ -8,10 +8,13 @@ public class OldModeTests
 {
     static MaingameController Player(int team) => Host.FindAll<MaingameController>().Single(p => p.teamNumber == team);
 
+    static float Flat(Vector3 a, Vector3 b) => Vector2.Distance(new Vector2(a.x, a.z), new Vector2(b.x, b.z));
+
+    /// <summary>Loads the scene that the title loads for the mode.</summary>
     static void LoadMode(MaingameManager.GameMode mode)
     {
         MaingameManager.gameMode = mode;
-        Play.Load("SingleMode");
+        Play.Load(mode == MaingameManager.GameMode.SINGLE_DEFEND ? "DefendMode" : mode == MaingameManager.GameMode.FREE ? "FreeMode" : "SingleMode");
     }
 
     [Fact]
@@ -51,6 +54,41 @@ public class OldModeTests
         Play.Run("hold W", "frames 20", "release W", "press E");
         Assert.Null(player.pickUp_character);
         Assert.True(MaingameManager.Get().player1_character[0].transform.position.z > 1);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void Player_CarriesBoughtFoodAndPutsItDown()
+    {
+        LoadMode(MaingameManager.GameMode.FREE);
+        Assert.Empty(Host.FindAll<RiumEnemy>());
+        var player = Player(0);
+        Play.Run("press X", "press X", "press Space", "press E");
+        var food = Play.Find<RiumFood>();
+        Assert.Equal(food.gameObject, player.pickUp_item);
+        Play.Run("hold W", "frames 30", "release W", "press E");
+        Assert.Null(player.pickUp_item);
+        Assert.Null(food.transform.parent);
+        Assert.True(food.transform.position.z > 2);
+        Assert.True(Flat(food.transform.position, player.transform.position) < 0.5f);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void MoveTo_GathersTheTeamAtTheMark()
+    {
+        LoadMode(MaingameManager.GameMode.SINGLE_DEFEND);
+        var player = Player(0);
+        player.money = 5000;
+        Play.Run("press Space", "press Space", "frames 300");
+        var characters = MaingameManager.Get().player1_character;
+        Assert.Equal(2, characters.Count);
+        Play.Run("hold D", "frames 40", "release D", "press Z", "press Space");
+        Vector3 mark = player.transform.position;
+        Assert.Equal(RiumCharacter.Movement.MOVETO, characters[0].movement);
+        Play.Run("frames 250");
+        Assert.All(characters, c => Assert.True(Flat(c.transform.position, mark) < 1.5f));
+        Assert.All(characters, c => Assert.Equal(RiumCharacter.Movement.ROAM, c.movement));
         Play.NoErrors();
     }
 
