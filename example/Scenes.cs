@@ -34,6 +34,7 @@ public static class Scenes
     static void Ground()
     {
         Box(Obj("Ground", null, LayerGround), new Vector3(60, 1, 60), new Vector3(0, -0.5f, 0));
+        Host.WalkableLayers = Mask(LayerGround);
     }
 
     static GameObject SoundManager()
@@ -378,7 +379,9 @@ public static class Scenes
         });
         var parents = new Dictionary<string, string>();
         Under(parents, "go_itemPanel", "go_itemIconPanel", "image_itemIconLarge", "text_itemCountLarge", "text_itemName", "text_itemInfo1", "text_itemInfo2",
-            "text_itemCostX1", "text_itemCostX5", "go_Buy1_Button", "go_Buy5_Button", "go_ItemLockedPanel", "go_ItemLockedByScorePanel");
+            "go_Buy1_Button", "go_Buy5_Button", "go_ItemLockedPanel", "go_ItemLockedByScorePanel");
+        Under(parents, "go_Buy1_Button", "text_itemCostX1");
+        Under(parents, "go_Buy5_Button", "text_itemCostX5");
         Under(parents, "go_ItemLockedPanel", "text_unlockStarCost");
         Under(parents, "go_ItemLockedByScorePanel", "text_unlockByScore");
         Under(parents, "go_currentItemPanel", "image_currentItemIcon", "text_currentItemCount");

@@ -91,6 +91,10 @@ public class FreeModeController : MonoBehaviour
 		}
 
 		Config_Apply();
+		if (config_playMusic)
+		{
+			MaingameSound.Get().PlayBGM(MaingameSound.BGMType.FREE);
+		}
 		guiItem.Update_Resource();
 		guiItem.Update_ConfigPanel();
 		guiItem.Update_CurrentTabItemCount();

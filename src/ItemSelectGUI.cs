@@ -487,6 +487,12 @@ public class ItemSelectGUI : MonoBehaviour
     /// The exit panel leaves the tool, current-item and submit-button state as Hide_AllScreen left
     /// them.
     /// </summary>
+    /// <summary>The exit screen's confirm button. Quitting saves the stage through FreeModeManager.OnApplicationQuit.</summary>
+    public void Exit_Game()
+    {
+        Application.Quit();
+    }
+
     public void Show_ExitGameScreen()
     {
         Hide_AllScreen();

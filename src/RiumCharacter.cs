@@ -537,6 +537,11 @@ public class RiumCharacter : MonoBehaviour
 
     public void SetMovementEatFood(RiumFood food)
     {
+        // A character pulled to food leaves its pairing, ride and item first, as its own states do.
+        EndCharacterUnison();
+        EndRide_Ue();
+        EndRide_Sita();
+        EndCharacterItemAnim();
         targetFood = food;
         SetMovement(Movement.EAT_FOOD);
     }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's navigation (not the engine): the whole ground is walkable, and an
-// agent walks straight toward its destination at its speed.
+// Stand-in for the Unity engine's navigation (not the engine): the ground on Host.WalkableLayers is
+// walkable, and an agent walks straight toward its destination in x and z at its speed.
 using StandIn;
 
 namespace UnityEngine.AI
@@ -82,12 +82,22 @@ namespace UnityEngine.AI
 
         internal void Step(float dt)
         {
-            if (!enabled || isStopped || !target.HasValue) { m_Velocity = Vector3.zero; return; }
+            if (!enabled) return;
+            Move(dt);
+            // The agent keeps to the navmesh: it stands at the height of the walkable ground.
+            if (Physics.Raycast(transform.position + Vector3.up * 50, Vector3.down, out RaycastHit hit, 100, Host.WalkableLayers))
+                transform.position = new Vector3(transform.position.x, hit.point.y, transform.position.z);
+        }
+
+        void Move(float dt)
+        {
+            if (isStopped || !target.HasValue) { m_Velocity = Vector3.zero; return; }
             Vector3 d = target.Value - transform.position;
+            d.y = 0;
             float dist = d.magnitude;
             if (dist <= System.Math.Max(stoppingDistance, 0.01f) || dist <= speed * dt)
             {
-                if (dist <= speed * dt) transform.position = target.Value;
+                if (dist <= speed * dt) transform.position += d;
                 target = null;
                 m_Velocity = Vector3.zero;
                 return;

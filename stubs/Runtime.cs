@@ -66,7 +66,13 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxEditor;
-        public static string persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-persistent");
+        static string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-persistent");
+        /// <summary>As in the engine, the folder always exists when read.</summary>
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; }
+            set => dataPath = value;
+        }
         public static void Quit()
         {
             Host.SendAll("OnApplicationQuit");

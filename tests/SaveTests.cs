@@ -110,4 +110,20 @@ public class SaveTests
         Assert.Equal(1000, Controller.resource.money);
         Play.NoErrors();
     }
+
+    [Fact]
+    public void FreeMode_ExitButtonQuitsWithTheSave_MusicFollowsTheConfig()
+    {
+        Play.Load("NewFreeMode");
+        Assert.True(Play.Played("bgmClip_Free"));
+        Controller.resource.money = 700;
+        Controller.config_playMusic = false;
+        Play.Run("click ItemSelectGUI.Toggle_ExitGameScreen", "click ItemSelectGUI.Exit_Game");
+        Assert.True(Host.HasQuit);
+
+        Play.Load("NewFreeMode", keepSave: true);
+        Assert.Equal(700, Controller.resource.money);
+        Assert.False(Play.Played("bgmClip_Free"));
+        Play.NoErrors();
+    }
 }

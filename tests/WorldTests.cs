@@ -116,6 +116,34 @@ public class WorldTests
     }
 
     [Fact]
+    public void Food_PullsAPairAndARideApart_TheyCanPairAgain()
+    {
+        Play.Load("NewFreeMode");
+        var a = Character(Vector3.zero);
+        var b = Character(new Vector3(0.5f, 0, 0));
+        var rider = Character(new Vector3(0, 0, 0.5f));
+        var mount = Character(new Vector3(0.5f, 0, 0.5f));
+        a.SetCharacterUnison(b);
+        rider.SetCharacterUnison(mount);
+        rider.targetRide_Sita = mount;
+        mount.targetRide_Ue = rider;
+        rider.SetMovement(RiumCharacter.Movement.RIDE_UE);
+        mount.SetMovement(RiumCharacter.Movement.RIDE_SITA);
+        Play.Run("frames 2");
+        Assert.Same(mount.transform, rider.transform.parent);
+
+        foreach (var c in new[] { a, b, rider, mount }) c.GetStatus().food = 100;
+        Place("Food_Dagashi", new Vector3(1, 0, 1));
+        Play.Run("frames 22");
+        Assert.All(new[] { a, b, rider, mount }, c => Assert.Equal(RiumCharacter.Movement.EAT_FOOD, c.movement));
+        Assert.Null(rider.transform.parent);
+        a.SetCharacterUnison(b);
+        rider.SetCharacterUnison(mount);
+        Assert.Same(b, a.targetUnison);
+        Assert.Same(mount, rider.targetUnison);
+    }
+
+    [Fact]
     public void Character_FollowsAButterflyUntilItGoes()
     {
         Play.Load("NewFreeMode");
