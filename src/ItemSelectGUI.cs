@@ -483,16 +483,16 @@ public class ItemSelectGUI : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The exit panel leaves the tool, current-item and submit-button state as Hide_AllScreen left
-    /// them.
-    /// </summary>
     /// <summary>The exit screen's confirm button. Quitting saves the stage through FreeModeManager.OnApplicationQuit.</summary>
     public void Exit_Game()
     {
         Application.Quit();
     }
 
+    /// <summary>
+    /// The exit panel leaves the tool, current-item and submit-button state as Hide_AllScreen left
+    /// them.
+    /// </summary>
     public void Show_ExitGameScreen()
     {
         Hide_AllScreen();
