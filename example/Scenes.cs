@@ -262,7 +262,7 @@ public static class Scenes
 
     /// <summary>
     /// A few items in each tab, one of each kind the free mode handles, and real entries up to the
-    /// last one that the treasures hand out (138).
+    /// last one that the treasures hand out (138), with one empty slot (130) that no treasure hands out.
     /// </summary>
     static _ItemSetting ItemSetting(GameObject character)
     {
@@ -298,6 +298,7 @@ public static class Scenes
             list.Add(Data(Done(Item("Deco_" + i, Vector3.one)), tab, 20 + i, d => { d.isNotInItemMenu = !isFound; d.isHiddenItem = isFound; d.cannotBuy = isFound; }));
         }
         for (int i = 0; i < list.Count; i++) list[i].sortingLayer = i;
+        list[130] = null;
         var setting = ScriptableObject.CreateInstance<_ItemSetting>();
         setting.prefab_character = character;
         setting.list = list.ToArray();

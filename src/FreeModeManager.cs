@@ -136,12 +136,11 @@ public class FreeModeManager : MonoBehaviour
 		//アイテム設定を読み込む
 		for( int i = 0;i < itemSetting.list.Length;i++ )
 		{
-			// A null entry ends the loading loop, so no item after the first null entry is put in
-			// the tables.
+			// A null entry is skipped, so the items after it are still put in the tables.
 			if( itemSetting.list[i] == null )
 			{
 				Debug.Log ("Item Setting Data is Null (itemSetting.list : " + i + ")");
-				break;
+				continue;
 			}
 
 			// Entries with no prefab are stored under a key made from their index. This keeps both

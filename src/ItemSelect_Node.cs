@@ -85,6 +85,7 @@ public class ItemSelect_Node : MonoBehaviour
         // its old state.
         go_LockIcon.SetActive(false);
         go_LockIconUnlockByScore.SetActive(false);
+        go_GuiHidden.SetActive(false);
         text_space.enabled = true;
         text_cost.enabled = true;
 

@@ -65,7 +65,14 @@ public class FreeModeTests
         ClickItem("Prop_Secret");
         Assert.Equal("？？？？？", gui.text_itemName.text);
         Assert.False(gui.go_Buy1_Button.activeSelf || gui.go_ItemLockedPanel.activeSelf || gui.go_ItemLockedByScorePanel.activeSelf);
+        // A found item past the list's empty slot is listed too.
+        Assert.Contains(133, gui.list_node.Select(n => n.number));
+        var secret = gui.list_node.Single(n => n.number == Number("Prop_Secret"));
+        Assert.True(secret.go_GuiHidden.activeSelf);
 
+        Controller.AddItemCount(Number("Prop_Secret"), 1);
+        Play.Run("press F1", "press F1");
+        Assert.False(secret.go_GuiHidden.activeSelf);
         Play.Run("press F1");
         Assert.False(gui.isShowSelectItem || gui.go_itemPanel.activeSelf);
         Play.NoErrors();
