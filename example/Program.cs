@@ -98,7 +98,7 @@ public static class Program
             var character = go.GetComponent<RiumCharacter>();
             if (character != null) sb.Append(" " + character.movement);
             var status = go.GetComponent<RiumStatus>();
-            if (status != null) sb.Append(" life " + status.life + (status.foodMax >= 0 ? " food " + status.food : "") + (status.isDead ? " dead" : ""));
+            if (status != null) sb.Append(" life " + status.life + (status.foodMax > 0 ? " food " + status.food : "") + (status.isDead ? " dead" : ""));
             sb.Append("\n");
         }
         return sb.ToString();

@@ -655,6 +655,7 @@ public class RiumCharacter : MonoBehaviour
                     if (_agent.pathStatus == NavMeshPathStatus.PathInvalid)
                     {
                         SetMovementState(4);
+                        break;
                     }
 
                     // The Korogari walk runs at half speed and the Syakusaka walk at quarter
@@ -1698,7 +1699,9 @@ public class RiumCharacter : MonoBehaviour
                 // この状態が永く続いてしまうとき、ほかのお宝をもう一度探す
                 if (treasureLoot_akirameCount >= treasureLoot_akirameWait)
                 {
+                    EndTreasureLoot();
                     SetMovement(Movement.ROAM);
+                    return;
                 }
                 else
                 {

@@ -50,6 +50,12 @@ public class RiumEgg : MonoBehaviour
 					FreeModeManager.Get().GenerateCharacter(this.transform.position, this.transform.rotation, 1, _status.team);
 					PlayBirthVoice(1);
 				}
+				else
+				{
+					// A team character takes its model from the team, as in the old modes.
+					FreeModeManager.Get().GenerateCharacter(this.transform.position, this.transform.rotation, _status.team, _status.team);
+					PlayBirthVoice(_status.team);
+				}
 
 				// The egg leaves both manager lists before it is destroyed.
 				FreeModeManager.Get().EggRemoveList(this);

@@ -62,6 +62,8 @@ public class RiumStatus : MonoBehaviour
 				if(prefab_dead)
 				{
 					Instantiate(prefab_dead, this.transform.position, this.transform.rotation);
+					// The death prefab comes once: the dead status stops ticking.
+					enabled = false;
 				}
 			}
 			else
@@ -72,7 +74,7 @@ public class RiumStatus : MonoBehaviour
 		else
 		{
 			// Food減少
-			if(foodMax >= 0)
+			if(foodMax > 0)
 			{
 				// Food drops by 1 every third tick, and reaching 0 kills the unit.
 				if(foodCount >= foodCountWait)

@@ -39,13 +39,14 @@ public class WorldTests
     }
 
     [Fact]
-    public void Egg_HatchesSaigou()
+    public void Eggs_HatchSaigouAndATeamCharacter()
     {
         Play.Load("NewFreeMode");
         Place("Egg_Saigou", new Vector3(2, 0, 0));
+        Place("Egg_Sakamoto", new Vector3(-2, 0, 0)).GetComponent<RiumEgg>().characterType = RiumEgg.GenerateCharacterType.TEAM_CHARACTER;
         Play.Run("frames 255");
-        var character = Assert.Single(Manager.player1_character);
-        Assert.Equal(1, character.modelNumber);
+        Assert.Equal(new[] { 0, 1 }, Manager.player1_character.Select(c => c.modelNumber).OrderBy(m => m));
+        var character = Manager.player1_character.Single(c => c.modelNumber == 1);
         Assert.NotNull(character.GetComponentInChildren<CharacterModelScript>());
         Assert.Empty(Manager.player1_placeItemList);
         Assert.True(Play.Played("seClip_EggOpen"));
@@ -91,6 +92,20 @@ public class WorldTests
         Assert.True(Play.Find<FreeModeController>().event_LootFirstStar);
         Assert.Equal("志士が Work_Vending から ★ を見つけました", Play.Find<ItemSelectGUI>().text_playerNotice.text);
         Assert.True(Play.Played("seClip_LootTreasure"));
+    }
+
+    [Fact]
+    public void Character_GivesUpATreasureItCannotReach()
+    {
+        Play.Load("NewFreeMode");
+        Place("Work_Vending", new Vector3(3, 0, 0)).GetComponent<RiumTreasureLoot>().startLootRadius = -1;
+        var character = Character(Vector3.zero);
+        character.status_treasureLootCooldown = 0;
+        Play.Run("frames 1010");
+        Assert.Null(character.targetTreasureLoot);
+        Play.Run("frames 1");
+        Assert.NotEqual(RiumCharacter.Movement.TREASURE_LOOT, character.movement);
+        Play.NoErrors();
     }
 
     [Fact]
@@ -224,7 +239,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void RigidProp_HitHardDamagesWhatItHits()
+    public void RigidProp_HitHardDamagesWhatItHits_LivesWithoutFood_DiesOnce()
     {
         Play.Load("NewFreeMode");
         var character = Character(new Vector3(1.1f, 0, 0));
@@ -234,6 +249,15 @@ public class WorldTests
         Play.Run("frames 5");
         Assert.True(character.GetStatus().life < character.GetStatus().GetLifeMax());
         Assert.True(Play.Played("seClip_HitMiddle"));
+
+        var status = ball.GetComponent<RiumStatus>();
+        status.foodMax = 0;
+        status.prefab_dead = Manager.GetItemData("Prop_Tombstone").prefab_gameObject;
+        Play.Run("frames 5");
+        Assert.False(status.isDead);
+        status.Kill();
+        Play.Run("frames 105");
+        Assert.Single(Host.Objects(), o => o.name.StartsWith("Prop_Tombstone"));
     }
 
     [Fact]
