@@ -3,6 +3,8 @@ using GoogleMobileAds.Api;
 
 public class AdMob : MonoBehaviour
 {
+    BannerView bannerView;
+
     // Use this for initialization
     void Start()
     {
@@ -21,10 +23,17 @@ public class AdMob : MonoBehaviour
     public void Request_Banner()
     {
         string adUnitId = "ca-app-pub-0000000000000000/0000000000";
-        // Each call creates a new standard-size banner at the top of the screen.
-        BannerView bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
+        // Each call replaces the banner with a new standard-size one at the top of the screen.
+        if (bannerView != null) { bannerView.Destroy(); }
+        bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
         AdRequest request = new AdRequest.Builder().Build();
         bannerView.LoadAd(request);
         Debug.Log("AdMob : Request_Banner");
+    }
+
+    // The banner goes with the scene.
+    void OnDestroy()
+    {
+        if (bannerView != null) { bannerView.Destroy(); }
     }
 }

@@ -59,6 +59,7 @@ public class GUIStatusPanel : MonoBehaviour
         else
         {
             lifeRedColorTimeCount = 0;
+            image_life.color = color_origin_life;
         }
     }
 
@@ -102,6 +103,10 @@ public class GUIStatusPanel : MonoBehaviour
                     prev_age = _targetStatus.age;
                     text_age.text = prev_age + "歳";
                 }
+            }
+            else
+            {
+                text_age.enabled = false;
             }
 
             // Update power

@@ -159,7 +159,7 @@ public class MaingameController : MonoBehaviour
 
             if (axis_horizontal != 0)
             {
-                RotateCamera(axis_horizontal * cameraRotateSpeed * Time.deltaTime);
+                RotateCamera(-axis_horizontal * cameraRotateSpeed * Time.deltaTime);
             }
             else {
                 if (Input.GetKey(control_left))

@@ -16,8 +16,8 @@ public class MaingameGUI : MonoBehaviour
 	public Image image_p1_itemIcon;
 	public Text text_p1_itemName;
 	public Text text_p1_itemInfo;
-	int prev_p1_money;
-	int prev_p1_item;
+	int prev_p1_money = -1;
+	int prev_p1_item = -1;
 
 	[Space(10)]
 	public Text text_p2_money;
@@ -25,8 +25,8 @@ public class MaingameGUI : MonoBehaviour
 	public Image image_p2_itemIcon;
 	public Text text_p2_itemName;
 	public Text text_p2_itemInfo;
-	int prev_p2_money;
-	int prev_p2_item;
+	int prev_p2_money = -1;
+	int prev_p2_item = -1;
 
 	[Space(10)]
 	public Sprite[] itemIcon;
@@ -99,9 +99,8 @@ public class MaingameGUI : MonoBehaviour
 
 	void OnGUI()
 	{
-		// Each panel is rewritten only when its cached value changes. Both caches start at 0, so a
-		// player who begins with 0 money, or with item 0 selected, keeps whatever the scene placed
-		// in those texts until the value first changes.
+		// Each panel is rewritten only when its cached value changes. Both caches start at -1, so
+		// the first pass writes them.
 		if (prev_p1_money != player_1.money) {
 			prev_p1_money = player_1.money;
 			// Income is read only here, so a change in income while money stays the same is not

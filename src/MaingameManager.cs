@@ -244,7 +244,7 @@ public class MaingameManager : MonoBehaviour {
     //Update
     private void FixedUpdate()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (Input.GetKey(KeyCode.Escape))
         {
             SceneManager.LoadScene("Title");
         }

@@ -71,13 +71,13 @@ public class RiumAttribute : MonoBehaviour
     }
 
     /// <summary>
-    /// The flag is ignored; the egg is always made inactive.
+    /// Switches the egg's countdown on or off.
     /// </summary>
     public void SetRiumActive(bool flag)
     {
         if (riumEgg != null)
         {
-            riumEgg.isActive = false;
+            riumEgg.isActive = flag;
         }
 
     }
@@ -109,9 +109,9 @@ public class RiumAttribute : MonoBehaviour
 		{
 			riumExploder.enabled = flag;
 		}
-        if (riumEnemy != null)
+        if (riumFlameThrower != null)
         {
-            riumEnemy.enabled = flag;
+            riumFlameThrower.enabled = flag;
         }
 
         if (accessory != null)

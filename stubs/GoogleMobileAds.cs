@@ -41,5 +41,7 @@ namespace GoogleMobileAds.Api
         }
 
         public void LoadAd(AdRequest request) => Debug.Log("[ads] banner request " + adUnitId + " " + size + " " + position + " (no ad service here)");
+
+        public void Destroy() => Debug.Log("[ads] banner destroyed " + adUnitId);
     }
 }
