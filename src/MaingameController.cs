@@ -611,8 +611,11 @@ public class MaingameController : MonoBehaviour
     void MoveForUpdate(float x, float z, float y = 0)
     {
         // The NavMesh agent moves in camera-relative directions, so movement follows the rotated
-        // view and stays on the mesh.
-        _agent.Move(transform.forward * z * Time.deltaTime + transform.right * x * Time.deltaTime);
+        // view and stays on the mesh; the older area limit moves by itself below.
+        if (!useOldAreaLimit)
+        {
+            _agent.Move(transform.forward * z * Time.deltaTime + transform.right * x * Time.deltaTime);
+        }
 
         if (useOldAreaLimit)
         {

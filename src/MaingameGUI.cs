@@ -17,6 +17,7 @@ public class MaingameGUI : MonoBehaviour
 	public Text text_p1_itemName;
 	public Text text_p1_itemInfo;
 	int prev_p1_money = -1;
+	int prev_p1_income = -1;
 	int prev_p1_item = -1;
 
 	[Space(10)]
@@ -26,6 +27,7 @@ public class MaingameGUI : MonoBehaviour
 	public Text text_p2_itemName;
 	public Text text_p2_itemInfo;
 	int prev_p2_money = -1;
+	int prev_p2_income = -1;
 	int prev_p2_item = -1;
 
 	[Space(10)]
@@ -99,12 +101,11 @@ public class MaingameGUI : MonoBehaviour
 
 	void OnGUI()
 	{
-		// Each panel is rewritten only when its cached value changes. Both caches start at -1, so
+		// Each panel is rewritten only when its cached values change. The caches start at -1, so
 		// the first pass writes them.
-		if (prev_p1_money != player_1.money) {
+		if (prev_p1_money != player_1.money || prev_p1_income != player_1.GetIncome()) {
 			prev_p1_money = player_1.money;
-			// Income is read only here, so a change in income while money stays the same is not
-			// shown until money next changes.
+			prev_p1_income = player_1.GetIncome();
 			text_p1_money.text = player_1.money.ToString() + " (+" + player_1.GetIncome().ToString() + ")";
 		}
 		if (prev_p1_item != player_1.currentItemTypeNumber) {
@@ -116,8 +117,9 @@ public class MaingameGUI : MonoBehaviour
 			text_p1_itemName.text = itemName[player_1.currentItemTypeNumber];
 			text_p1_itemInfo.text = itemInfo[player_1.currentItemTypeNumber];
 		}
-		if (prev_p2_money != player_2.money) {
+		if (prev_p2_money != player_2.money || prev_p2_income != player_2.GetIncome()) {
 			prev_p2_money = player_2.money;
+			prev_p2_income = player_2.GetIncome();
 			text_p2_money.text = player_2.money.ToString() + " (+" + player_2.GetIncome().ToString() + ")";
 		}
 		if (prev_p2_item != player_2.currentItemTypeNumber) {
