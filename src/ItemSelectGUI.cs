@@ -1144,9 +1144,7 @@ public class ItemSelectGUI : MonoBehaviour
             flag_0 = false;
         }
 
-        // Negative thresholds are already excluded by flag_0, so the ulong cast only matters when
-        // the result would be false anyway.
-        if (FreeModeManager.Get().shishiScore >= (ulong)itemSetting.list[settingNumber].unlockShishiScore)
+        if (FreeModeManager.Get().shishiScore >= itemSetting.list[settingNumber].unlockShishiScore)
         {
             flag_1 = false;
         }
@@ -1273,11 +1271,11 @@ public class ItemSelectGUI : MonoBehaviour
 
         text_happy.text = "幸せ度　（" + currentHappy + "/" + maxHappy + "）";
         // InverseLerp clamps to 0..1 and gives 0 when max is 0. For example, 30 of 120 fills 0.25.
-        image_happyGauge.fillAmount = Mathf.InverseLerp(0, (float)maxHappy, (float)currentHappy);
+        image_happyGauge.fillAmount = Mathf.InverseLerp(0, maxHappy, currentHappy);
 
         int currentIncome = resource.GetCurrentMoenyIncome();
         int maxMoney = resource.GetMaxMoenyIncome();
-        float gauge = Mathf.InverseLerp(0, (float)maxMoney, (float)currentIncome);
+        float gauge = Mathf.InverseLerp(0, maxMoney, currentIncome);
 
         text_work.text = "お仕事　（収入：" + currentIncome + "）";
         image_workGauge.fillAmount = gauge;

@@ -120,14 +120,14 @@ public class MaingameManager : MonoBehaviour {
         player1_levelLimit.Clear();
         player2_levelLimit.Clear();
         //Gui Prefab
-        GameObject statusPanelCanvas = (GameObject)Instantiate(prefab_StatusPanelCanvas);
-        GameObject maingameGui = (GameObject)Instantiate(prefab_MaingameGUI);     
+        GameObject statusPanelCanvas = Instantiate(prefab_StatusPanelCanvas);
+        GameObject maingameGui = Instantiate(prefab_MaingameGUI);     
         //SoundManager
-        GameObject g_soundManager = (GameObject)Instantiate(prefab_SoundManager);
-        GameObject g_listener = (GameObject)Instantiate(prefab_Listener);
+        GameObject g_soundManager = Instantiate(prefab_SoundManager);
+        GameObject g_listener = Instantiate(prefab_Listener);
         //Player
-        player1_go = (GameObject)Instantiate(prefab_Player_1);
-        player2_go = (GameObject)Instantiate(prefab_Player_2);
+        player1_go = Instantiate(prefab_Player_1);
+        player2_go = Instantiate(prefab_Player_2);
         _gui = maingameGui.GetComponent<MaingameGUI>();
         _gui.statusPanelCanavs = statusPanelCanvas.GetComponent<Canvas>();
         if (gameMode == GameMode.SINGLE)
@@ -515,11 +515,11 @@ public class MaingameManager : MonoBehaviour {
         GameObject g = null;
         if (type == EnemyType.RABBIT)
         {
-            g = (GameObject)Instantiate(prefab_EnemyRabbit, pos, Quaternion.identity);
+            g = Instantiate(prefab_EnemyRabbit, pos, Quaternion.identity);
         }
         else if (type == EnemyType.PURPLE_SLIME)
         {
-            g = (GameObject)Instantiate(prefab_EnemyPurpleSlime, pos, Quaternion.identity);
+            g = Instantiate(prefab_EnemyPurpleSlime, pos, Quaternion.identity);
         }
         // Only the two enemy types are handled; any other value leaves g null and this line
         // throws.

@@ -836,7 +836,7 @@ public class RiumCharacter : MonoBehaviour
                             this.transform.position,
                             this.transform.rotation,
                             "Prefab_Butterfly",
-                            _status.team).gameObject;
+                            _status.team);
                         this.targetFollow = butterly;
                         SetMovement(Movement.FOLLOW_TARGET);
 
@@ -1105,7 +1105,7 @@ public class RiumCharacter : MonoBehaviour
                 if (movementCount == 0)
                 {
                     // Range with ints excludes 359, so the starting yaw is 0 to 358 degrees.
-                    this.transform.rotation = Quaternion.Euler(0f, (float)UnityEngine.Random.Range(0, 359), 0f);
+                    this.transform.rotation = Quaternion.Euler(0f, UnityEngine.Random.Range(0, 359), 0f);
 
                     SetAnim("Jump", 0.3f);
                 }
