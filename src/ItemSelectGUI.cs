@@ -1029,7 +1029,6 @@ public class ItemSelectGUI : MonoBehaviour
 
             text_itemInfo1.text = itemSetting.list[settingNumber].itemInfo1;
 
-            string tasseiText_1 = string.Empty;
             string tasseiText_2 = string.Empty;
 
             // The work bonus is appended only when it is positive.
@@ -1260,8 +1259,6 @@ public class ItemSelectGUI : MonoBehaviour
 
     public void Update_GameStatusWindw()
     {
-        int c = FreeModeManager.Get().player1_character.Count;
-
         text_shishiCount.text = FreeModeManager.Get().Get_ShishiCountAlive(0).ToString();
 
         Update_GameStatusWindw_ShishiScore();

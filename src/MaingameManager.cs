@@ -123,8 +123,8 @@ public class MaingameManager : MonoBehaviour {
         GameObject statusPanelCanvas = Instantiate(prefab_StatusPanelCanvas);
         GameObject maingameGui = Instantiate(prefab_MaingameGUI);     
         //SoundManager
-        GameObject g_soundManager = Instantiate(prefab_SoundManager);
-        GameObject g_listener = Instantiate(prefab_Listener);
+        Instantiate(prefab_SoundManager);
+        Instantiate(prefab_Listener);
         //Player
         player1_go = Instantiate(prefab_Player_1);
         player2_go = Instantiate(prefab_Player_2);

@@ -111,7 +111,7 @@ public class RiumStatus : MonoBehaviour
 			}
 			if(lifeRecoverCooldown > 0)
 			{
-				lifeRecoverCooldown--;;
+				lifeRecoverCooldown--;
 			}
 		}
 	}
@@ -219,9 +219,6 @@ public class RiumStatus : MonoBehaviour
 	public void LevelUp() {
 		level++;
 
-		foodMax = foodMax;
-		food = food;
-		
 		MaingameSound.Get().PlaySE(MaingameSound.SEType.LEVEL_UP, 1.0f);
 	}
 
