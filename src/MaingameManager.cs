@@ -599,14 +599,14 @@ public class MaingameManager : MonoBehaviour {
         int size = Physics.OverlapSphereNonAlloc(pos, radius, raycastBuffer, characterLayerMask);
         for (int i = 0; i < size; i++)
         {
-            RiumCharacter status = raycastBuffer[i].transform.GetComponent<RiumCharacter>();
-            if (status && status != me && status.GetStatus().team == myTeam)
+            RiumCharacter character = raycastBuffer[i].transform.GetComponent<RiumCharacter>();
+            if (character && character != me && character.GetStatus().team == myTeam)
             {
                 var distance = Vector3.Distance(pos, raycastBuffer[i].transform.position);
                 if (nearestDistance >= distance)
                 {
                     nearestDistance = distance;
-                    nearest = status;
+                    nearest = character;
                 }
             }
         }
@@ -682,18 +682,18 @@ public class MaingameManager : MonoBehaviour {
         int size = Physics.OverlapSphereNonAlloc(pos, radius, raycastBuffer, pickUpItemLayerMask);
         for (int i = 0; i < size; i++)
         {
-            RiumAttribute status = raycastBuffer[i].transform.GetComponent<RiumAttribute>();
+            RiumAttribute attribute = raycastBuffer[i].transform.GetComponent<RiumAttribute>();
             // The team argument is not used here; any item marked ally- or everyone-pickable is
             // returned whatever its owner.
-            if (status)
+            if (attribute)
             {
-                if (status.allyCanPickUp || status.everyPlayerCanPickUp)
+                if (attribute.allyCanPickUp || attribute.everyPlayerCanPickUp)
                 {
                     var distance = Vector3.Distance(pos, raycastBuffer[i].transform.position);
                     if (nearestDistance >= distance)
                     {
                         nearestDistance = distance;
-                        nearest = status;
+                        nearest = attribute;
                     }
                 }
             }

@@ -14,11 +14,11 @@ public class RigidObject : MonoBehaviour
 	/// Squared thresholds, built in Start, so FixedUpdate can compare against sqrMagnitude without
 	/// a square root.
 	/// </summary>
-	float sqrtDamageMinSpeed;
-	float sqrtDamageMmaxSpeed;
+	float sqrDamageMinSpeed;
+	float sqrDamageMaxSpeed;
 	float damageSpeedRate;
-	float sqrtDamageMinAngular;
-	float sqrtDamageMaxAngular;
+	float sqrDamageMinAngular;
+	float sqrDamageMaxAngular;
 	float damageAngularRate;
 
 	public float damageMinSpeed = 1.0f;
@@ -52,10 +52,10 @@ public class RigidObject : MonoBehaviour
 
 		_status = GetComponent<RiumStatus>();
 
-		sqrtDamageMinSpeed = damageMinSpeed * damageMinSpeed;
-		sqrtDamageMmaxSpeed = damageMmaxSpeed * damageMmaxSpeed;
-		sqrtDamageMinAngular = damageMinAngular * damageMinAngular;
-		sqrtDamageMaxAngular = damageMaxAngular * damageMaxAngular;
+		sqrDamageMinSpeed = damageMinSpeed * damageMinSpeed;
+		sqrDamageMaxSpeed = damageMmaxSpeed * damageMmaxSpeed;
+		sqrDamageMinAngular = damageMinAngular * damageMinAngular;
+		sqrDamageMaxAngular = damageMaxAngular * damageMaxAngular;
 	}
 
 	void Update()
@@ -84,8 +84,8 @@ public class RigidObject : MonoBehaviour
 
 		// Gives 0 at or below the minimum and 1 at or above the maximum; e.g. min 1 and max 4
 		// square to 1 and 16, so speed 3 (sqr 9) gives (9-1)/15 ≈ 0.53.
-		damageSpeedRate = Mathf.InverseLerp(sqrtDamageMinSpeed, sqrtDamageMmaxSpeed, _rigid.velocity.sqrMagnitude);
-		damageAngularRate = Mathf.InverseLerp(sqrtDamageMinAngular, sqrtDamageMaxAngular, _rigid.angularVelocity.sqrMagnitude);
+		damageSpeedRate = Mathf.InverseLerp(sqrDamageMinSpeed, sqrDamageMaxSpeed, _rigid.velocity.sqrMagnitude);
+		damageAngularRate = Mathf.InverseLerp(sqrDamageMinAngular, sqrDamageMaxAngular, _rigid.angularVelocity.sqrMagnitude);
 
 	}
 

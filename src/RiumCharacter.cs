@@ -1008,8 +1008,8 @@ public class RiumCharacter : MonoBehaviour
             return;
         }
 
-        float i = Vector3.Distance(this.transform.position, targetFood.transform.position);
-        if (i <= 1.25f)
+        float distance = Vector3.Distance(this.transform.position, targetFood.transform.position);
+        if (distance <= 1.25f)
         {
             // Eat
             RotateTowards(this.targetFood.transform.position);
