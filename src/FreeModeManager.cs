@@ -180,8 +180,8 @@ public class FreeModeManager : MonoBehaviour
 		// single query are not seen, and each search overwrites the results of the one before.
 		raycastBuffer = new Collider[500];
 
-		// One cooldown slot for each loot type index from 0 to 5.
-		treasureLootCooldown = new int[6];
+		// One cooldown slot for each loot type.
+		treasureLootCooldown = new int[(int)RiumTreasureLoot.LootType._MAX];
 		
 		player1_character.Clear ();
 		player2_character.Clear ();

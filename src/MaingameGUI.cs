@@ -155,22 +155,21 @@ public class MaingameGUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 0 and 1 show a player's win, 2 a draw and 3 a loss, in WinTextType order. The messages are
-	/// only switched on here and never switched off again.
+	/// PLAYER_1 and PLAYER_2 show a player's win, DOROWU a draw and PLAYER_TIMEOVER a loss. The
+	/// messages are only switched on here and never switched off again.
 	/// </summary>
 	public void ShowWinText(WinTextType type)
 	{
-		int team = (int)type;
-		if (team == 0) {
+		if (type == WinTextType.PLAYER_1) {
 			text_p1_win.enabled = true;
 		}
-		if (team == 1) {
+		if (type == WinTextType.PLAYER_2) {
 			text_p2_win.enabled = true;
 		}
-		if (team == 2) {
+		if (type == WinTextType.DOROWU) {
 			text_drawGame.enabled = true;
 		}
-		if (team == 3) {
+		if (type == WinTextType.PLAYER_TIMEOVER) {
 			text_lose.enabled = true;
 		}
 	}

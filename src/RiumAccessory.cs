@@ -62,8 +62,7 @@ public class RiumAccessory : MonoBehaviour {
 			int hitCount = Physics.OverlapSphereNonAlloc (startPosition, hitCheckRadius, raycastBuffer, characterLayerMask);
 			for (int i = 0; i < hitCount; i++) {
 				RiumCharacter hitCharacter = raycastBuffer [i].transform.GetComponent<RiumCharacter> ();
-				// An equipAccessory value of 0 counts as no accessory worn.
-				if (hitCharacter && hitCharacter.GetStatus().team == _status.team && hitCharacter.equipAccessory == 0) {
+				if (hitCharacter && hitCharacter.GetStatus().team == _status.team && hitCharacter.equipAccessory == (int)AccsessoyType.NONE) {
 					float length = Vector3.Distance (startPosition, raycastBuffer [i].transform.position);
 
 					// Ties go to the later hit because the test uses >=.

@@ -2380,7 +2380,7 @@ public class RiumCharacter : MonoBehaviour
     {
         // Equipping only works while no weapon is equipped, and only SWORD sets power and shows
         // the model.
-        if (equipWeapon != 0)
+        if (equipWeapon != (int)RiumWeapon.WeaponType.NONE)
         {
             return;
         }
@@ -2427,7 +2427,7 @@ public class RiumCharacter : MonoBehaviour
 
     public void UpdateShowCharacterWeaponModel()
     {
-        if (equipWeapon == 1)
+        if (equipWeapon == (int)RiumWeapon.WeaponType.SWORD)
         {
             _model.ShowWeapon(true);
         }
