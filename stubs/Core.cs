@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not the engine): objects, game objects, components and transforms,
-// with the engine's null rules, inspector defaults and Instantiate copying. See shared/standin.md.
+// with the engine's null rules, inspector defaults and Instantiate copying.
 using System;
 using System.Collections;
 using System.Collections.Generic;

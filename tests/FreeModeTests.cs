@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>The free-mode player: menus, buying, tools, status, config and notices (jobs 13 to 20).</summary>
+/// <summary>The free-mode player: menus, buying, tools, status, config and notices.</summary>
 public class FreeModeTests
 {
     static ItemSelectGUI Gui => Play.Find<ItemSelectGUI>();

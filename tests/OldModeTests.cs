@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The old title and the single, defend and versus modes (jobs 6 to 12).</summary>
+/// <summary>The old title and the single, defend and versus modes.</summary>
 public class OldModeTests
 {
     static MaingameController Player(int team) => Host.FindAll<MaingameController>().Single(p => p.teamNumber == team);

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>Layouts, ads, panels, the mouse, sounds and the calls for other code (jobs 25 to 28).</summary>
+/// <summary>Layouts, ads, panels, the mouse, sounds and the calls for other code.</summary>
 public class PlatformTests
 {
     [Fact]

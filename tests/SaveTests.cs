@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The new title and the save and config files (jobs 1 to 5 and 24).</summary>
+/// <summary>The new title and the save and config files.</summary>
 public class SaveTests
 {
     static FreeModeController Controller => Play.Find<FreeModeController>();

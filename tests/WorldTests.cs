@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Time, the creatures and the items of the free mode (jobs 21 to 23).</summary>
+/// <summary>Time, the creatures and the items of the free mode.</summary>
 public class WorldTests
 {
     static FreeModeManager Manager => FreeModeManager.Get();
